@@ -1,0 +1,297 @@
+using UnityEngine;
+
+public class nonHitBombSystem : MonoBehaviour
+{
+	public float _pow;
+
+	public float _radius;
+
+	private Vector3 _startPos;
+
+	public Vector3 _addVec;
+
+	public bool _gravity;
+
+	public bool _isMine;
+
+	public PhotonPlayer _owner;
+
+	public bool _isGranade;
+
+	public bool _errBst;
+
+	public bool _errDam;
+
+	public bool _errOr;
+
+	public bool _onlyShock;
+
+	public bool _rangeExplode;
+
+	public Rigidbody _myRigid;
+
+	public GameObject _preBomb;
+
+	public GameObject _mainBomb;
+
+	public Light _fireLight;
+
+	public GameObject _ignore;
+
+	public MeshExploder _meshEx;
+
+	public MeshRenderer _meshRenderer;
+
+	public bool _explode;
+
+	private int _state;
+
+	private float _gravityTimer;
+
+	public AudioSource _actSound;
+
+	private int _upOrDown = 1;
+
+	private bool _lockOnce;
+
+	private GameObject _target;
+
+	private void Start()
+	{
+		_startPos = base.transform.position;
+		_fireLight.intensity = 30f;
+		if (_isGranade)
+		{
+			_fireLight.range *= _radius;
+			_mainBomb.transform.localScale *= _radius;
+		}
+		if (base.transform.position.y < 0f)
+		{
+			_upOrDown = -1;
+			base.transform.rotation = Quaternion.Inverse(base.transform.rotation);
+		}
+		if (_rangeExplode)
+		{
+			StartCoroutine(rangeExp());
+		}
+		if (_actSound != null)
+		{
+			_actSound.volume = config._sSEvol * 0.1f;
+		}
+	}
+
+	private void Update()
+	{
+		// The middle plane is y = 0; multiplying by _upOrDown makes crossing it trigger for bombs
+		// launched from either side.
+		if (_explode || base.transform.position.y * (float)_upOrDown < 0f)
+		{
+			// _state latches at 1 so the explosion runs once even though the condition stays true
+			// every frame.
+			if (_state == 0)
+			{
+				_state = 1;
+				if (_myRigid != null)
+				{
+					_myRigid.isKinematic = true;
+				}
+				// The object lingers 6 s so the blast, sound and light fade can finish before
+				// removal.
+				Object.Destroy(base.gameObject, 6f);
+				if (_actSound != null)
+				{
+					_actSound.Play();
+				}
+				if (_meshEx != null)
+				{
+					_meshEx.Explode(base.transform);
+					_meshRenderer.enabled = false;
+				}
+				StartCoroutine(explosionProcess());
+				return;
+			}
+		}
+		if (_gravity)
+		{
+			_gravityTimer += Time.deltaTime;
+		}
+	}
+
+	private void FixedUpdate()
+	{
+		if (!(_myRigid != null))
+		{
+			return;
+		}
+		// Timeline: after 1 s the bomb is pulled toward the plane; after 1.7 s it also homes, with
+		// the pull halved unless a target was found.
+		if (_gravityTimer > 1.7f && _state == 0)
+		{
+			// The nearest opponent is chosen once; the bomb keeps chasing that one even if another
+			// comes closer later.
+			if (!_lockOnce)
+			{
+				_lockOnce = true;
+				float num = 9999f;
+				GameObject[] otherPlayers = commonVariables._otherPlayers;
+				foreach (GameObject gameObject in otherPlayers)
+				{
+					if (!(gameObject != null))
+					{
+						continue;
+					}
+					float num2 = Vector3.Distance(base.gameObject.transform.position, gameObject.transform.position);
+					if (num > num2)
+					{
+						_target = gameObject;
+						num = num2;
+					}
+				}
+			}
+			if (_target != null)
+			{
+				Vector3 normalized = (_target.gameObject.transform.position - base.gameObject.transform.position).normalized;
+				_myRigid.AddForce(normalized * 70f);
+				// Up is scaled by _upOrDown so the pull always points toward the middle plane.
+				_myRigid.AddForce(Vector3.up * -20f * (float)_upOrDown);
+				_myRigid.drag = 0.3f;
+				Debug.DrawRay(base.transform.position, normalized * 600f, Color.red);
+			}
+			_myRigid.AddForce(Vector3.up * -10f * (float)_upOrDown);
+		}
+		else if (_gravityTimer > 1f && _state == 0)
+		{
+			_myRigid.AddForce(Vector3.up * -20f * (float)_upOrDown);
+		}
+	}
+
+	private void OnTriggerEnter(Collider col)
+	{
+		if (col.gameObject.layer == 10)
+		{
+			_explode = true;
+		}
+	}
+
+	private global::System.Collections.IEnumerator explosionProcess()
+	{
+		if (_mainBomb != null)
+		{
+			_mainBomb.SetActive(true);
+		}
+		if (_preBomb != null)
+		{
+			_preBomb.SetActive(false);
+		}
+		GameObject[] otherPlayers = commonVariables._otherPlayers;
+		for (int i = 0; i < otherPlayers.Length; i++)
+		{
+			if (!(otherPlayers[i] != null) || _ignore == otherPlayers[i])
+			{
+				continue;
+			}
+			float num = Vector3.Distance(otherPlayers[i].transform.position, base.transform.position);
+			if (!(num <= _radius))
+			{
+				continue;
+			}
+			Rigidbody rigidbody = otherPlayers[i].GetComponent<Rigidbody>();
+			rigidbody.AddExplosionForce(_pow * 4f, base.transform.position, _radius, 0f, ForceMode.Impulse);
+			// Falloff is linear: at half the radius num2 is 0.5, so a _pow of 40 deals 20.
+			float num2 = 1f - num / _radius;
+			statusManagement component = otherPlayers[i].GetComponent<statusManagement>();
+			if (!_onlyShock)
+			{
+				component.nonHitDam(Mathf.RoundToInt(_pow * num2), _isMine, _owner);
+			}
+			else
+			{
+				component.nonHitDam(10, _isMine, _owner);
+			}
+			// Error statuses are applied only on the machine that owns the hit player, or offline,
+			// and not while it is in its no-damage window.
+			if ((component._sender._pv.owner == PhotonNetwork.player || PhotonNetwork.offlineMode) && component._noDamageTimer <= 0f)
+			{
+				// Duration shrinks with processing speed: speed 150 gives 750 / 150 = 5.
+				float num3 = 750f / component._machineStatus._processingSpeed;
+				// A running error timer is not reset; only one at zero is started.
+				if (_errBst && component._errBstTimer == 0f)
+				{
+					component._errBstTimer = num3;
+				}
+				if (_errDam && component._errDamTimer == 0f)
+				{
+					component._errDamTimer = num3;
+				}
+				if (_errOr && component._errOrTimer == 0f)
+				{
+					component._errOrTimer = num3;
+				}
+			}
+			// One frame per damaged player passes before its spin is damped, letting the impulse
+			// take effect first.
+			yield return null;
+			rigidbody.angularVelocity *= 0.2f;
+		}
+		GameObject[] array = GameObject.FindGameObjectsWithTag("breakable");
+		for (int j = 0; j < array.Length; j++)
+		{
+			float num4 = Vector3.Distance(array[j].transform.position, base.transform.position);
+			if (num4 <= _radius)
+			{
+				breakableObject component2 = array[j].GetComponent<breakableObject>();
+				float num5 = 1f - num4 / _radius;
+				component2._currentHealth -= Mathf.RoundToInt(_pow * num5);
+			}
+		}
+		yield return new WaitForSeconds(0.2f);
+		// The light drops to 2 after 0.2 s, then loses 0.2 every 0.1 s, reaching zero in about one
+		// second.
+		_fireLight.intensity = 2f;
+		while (true)
+		{
+			yield return new WaitForSeconds(0.1f);
+			_fireLight.intensity -= 0.2f;
+			if (_fireLight.intensity > 0f)
+			{
+				continue;
+			}
+			break;
+		}
+	}
+
+	private global::System.Collections.IEnumerator rangeExp()
+	{
+		// Proximity detonation is armed only after 10 s.
+		yield return new WaitForSeconds(10f);
+		while (true)
+		{
+			GameObject[] otherPlayers = commonVariables._otherPlayers;
+			foreach (GameObject gameObject in otherPlayers)
+			{
+				if (gameObject != null && _ignore != gameObject)
+				{
+					Vector3 position = gameObject.transform.position;
+					if (Vector3.Distance(position, base.transform.position) <= _radius)
+					{
+						float num = Mathf.Sign(base.transform.position.y);
+						float num2 = Mathf.Sign(gameObject.transform.position.y);
+						// The sum of signs is ±2 only when bomb and player are strictly on the
+						// same side; a y of exactly zero never counts.
+						if (Mathf.Abs(num + num2) >= 2f)
+						{
+							Debug.Log("Range Explode");
+							_explode = true;
+							yield break;
+						}
+					}
+				}
+				// Two frames pass between each player check, spreading the scan over time.
+				yield return null;
+				yield return null;
+			}
+			yield return null;
+			yield return null;
+		}
+	}
+}
