@@ -1,0 +1,5 @@
+public static class ModEngine
+{
+    public static bool _runningMod;
+    public static float _hitAbsorptionMultiplier;
+}

@@ -1,0 +1,4 @@
+public static class ModPlayerParameter
+{
+    public static bool _shiftVirusTrigger;
+}

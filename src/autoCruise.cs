@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class autoCruise : MonoBehaviour
+{
+    public bool _forceReturnFlag;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class breakableObject : MonoBehaviour
+{
+    public int _currentHealth;
+}

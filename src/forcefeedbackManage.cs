@@ -1,0 +1,4 @@
+public static class forcefeedbackManage
+{
+    public static float _powOneshot;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class particleRateControler : MonoBehaviour
+{
+    public float _damage;
+}

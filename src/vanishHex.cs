@@ -1,0 +1,4 @@
+public static class vanishHex
+{
+    public static bool _forceHexEffect;
+}

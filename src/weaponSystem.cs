@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class weaponSystem : MonoBehaviour
+{
+    public float _currentEnergy, _currentHeat, _wepFireHeat;
+    public bool _requetFire;
+}
