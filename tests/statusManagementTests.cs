@@ -10,7 +10,6 @@ public class statusManagementTests
     public statusManagementTests()
     {
         //  ゲームもエンジンも静的な状態を持つので、テストごとに初期化する
-        EngineLoop.Reset();
         foreach (Type type in typeof(statusManagement).Assembly.GetTypes())
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -24,45 +23,22 @@ public class statusManagementTests
         }
     }
 
-    static statusManagement machine(string name)
-    {
-        GameObject go = new GameObject(name);
-        statusManagement status = go.AddComponent<statusManagement>();
-        status._machineStatus = go.AddComponent<machineStatus>();
-        status._machineStatus._maxHealth = status._machineStatus._currentHealth = 1000;
-        status._machineStatus._processingSpeed = 100f;
-        status._myRigid = go.AddComponent<Rigidbody>();
-        status._sender = go.AddComponent<photonSender>();
-        status._sender._pv = go.AddComponent<PhotonView>();
-        status._sender._pv.owner = PhotonNetwork.player;
-        status._sound = go.AddComponent<battleSoundsController>();
-        status._sound._damage = go.AddComponent<AudioSource>();
-        status._sound._damageLarge = go.AddComponent<AudioSource>();
-        return status;
-    }
-
-    static void hit(statusManagement target, int pow, bool errDam)
-    {
-        GameObject shot = new GameObject("shot_Kestrel");
-        bulletSystem blt = shot.AddComponent<bulletSystem>();
-        blt._wepPow = pow;
-        blt._errDam = errDam;
-        target.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = shot });
-        EngineLoop.Step(0.02f);
-    }
-
     [Fact]
     public void bulletHitTakesItsPowerAndTwiceThatUnderTheDamageFault()
     {
-        PhotonNetwork.offlineMode = true;
-        commonVariables._cv_raceStatus = 2f;
-        statusManagement cpu = machine("1Heron");
-        EngineLoop.Step(0.02f);
+        raceScene.startRace();
+        statusManagement player = raceScene.machine("0Kestrel", true, Vector3.zero);
+        statusManagement cpu = raceScene.machine("1Heron", false, Vector3.zero);
+        raceScene.run(0.1f);
 
-        hit(cpu, 150, false);
+        raceScene.hit(cpu, raceScene.bullet(player, 150));
+        raceScene.run(0.1f);
         Assert.Equal(850, cpu._machineStatus._currentHealth);
 
-        hit(cpu, 150, true);
+        bulletSystem virus = raceScene.bullet(player, 150);
+        virus._errDam = true;
+        raceScene.hit(cpu, virus);
+        raceScene.run(0.1f);
         Assert.Equal(550, cpu._machineStatus._currentHealth);
     }
 }
