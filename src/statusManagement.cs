@@ -770,9 +770,8 @@ public class statusManagement : MonoBehaviour
                     //  オフライン時には必要なし
                     if (PhotonNetwork.offlineMode)
                     {
-                        // Offline returns early without the shared Destroy below; the bullet
-                        // object is not removed here.
                         commonVariables._uiDam = true;
+                        Destroy(col.gameObject);
                         return;
                     }
                     
