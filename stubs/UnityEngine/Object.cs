@@ -79,6 +79,8 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
 
+        public bool activeSelf => _active;
+
         public GameObject(string name)
         {
             this.name = name;
