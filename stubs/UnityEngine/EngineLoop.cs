@@ -91,7 +91,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g._components.ToArray())
                 {
-                    if (g._active && c is MonoBehaviour b && b.enabled && (message != "Start" || !b._started))
+                    if (g._active && c is MonoBehaviour b && b.enabled && b._started == (message != "Start"))
                     {
                         b._started = true;
                         send(b, message);
