@@ -132,10 +132,10 @@ public class statusManagement : MonoBehaviour
                             playerParameter._currentOrGage += Time.deltaTime * 1.65f;
                         }
                     }
-                    else if (commonVariables._enabledOverride == true)
+                    else if (commonVariables._enabledOverride == true && commonVariables._jkrState == 0)
                     {
-                        // Active overdrive drains at 11.1 per second, about 9 s for a full gauge,
-                        // which matches the 9 s cutoff below.
+                        // Active overdrive outside the jkr state drains at 11.1 per second, about 9 s for
+                        // a full gauge, which matches the 9 s cutoff below.
                         playerParameter._currentOrGage -= Time.deltaTime * 11.1f;
                     }
 
@@ -752,7 +752,7 @@ public class statusManagement : MonoBehaviour
                                 if (PhotonNetwork.isMasterClient)
                                 {
                                     //  ローカルの弾
-                                    if (_bltOwner == PhotonNetwork.player || _bltOwner != null)
+                                    if (_bltOwner == PhotonNetwork.player || _bltOwner == null)
                                     {
                                         //  上のアレと下のアレはオーナー変数の値の違いだけで大まかに同じ処理（遅延防止用）
                                         Debug.Log("#hit chk: master to local cpu or local cpu to local cpu");

@@ -354,14 +354,17 @@ public class statusManagementTests : raceTest
         PhotonNetwork.offlineMode = false;
         PhotonNetwork.isMasterClient = true;
         statusManagement rival = raceScene.machine("2Osprey", false, Vector3.zero);
-        rival._sender._pv.owner = cpu._sender._pv.owner = new PhotonPlayer { NickName = "rival" };
+        rival._sender._pv.owner = new PhotonPlayer { NickName = "rival" };
         raceScene.hit(cpu, raceScene.bullet(rival, 200));
-        Assert.Equal(800, cpu._machineStatus._currentHealth);
+        bulletSystem ownerless = raceScene.bullet(rival, 300);
+        ownerless._owner = null;
+        raceScene.hit(cpu, ownerless);
+        Assert.Equal(700, cpu._machineStatus._currentHealth);
 
         bulletSystem grenade = raceScene.bullet(player, 150);
         grenade._wepType = 1;
         raceScene.hit(cpu, grenade);
-        Assert.Equal(650, cpu._machineStatus._currentHealth);
+        Assert.Equal(550, cpu._machineStatus._currentHealth);
         Assert.True(commonVariables._uiHit);
 
         bulletSystem rivalGrenade = raceScene.bullet(rival, 150);
