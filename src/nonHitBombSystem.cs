@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class nonHitBombSystem : MonoBehaviour
@@ -58,17 +59,17 @@ public class nonHitBombSystem : MonoBehaviour
 
 	private void Start()
 	{
-		_startPos = base.transform.position;
+		_startPos = transform.position;
 		_fireLight.intensity = 30f;
 		if (_isGranade)
 		{
 			_fireLight.range *= _radius;
 			_mainBomb.transform.localScale *= _radius;
 		}
-		if (base.transform.position.y < 0f)
+		if (transform.position.y < 0f)
 		{
 			_upOrDown = -1;
-			base.transform.rotation = Quaternion.Inverse(base.transform.rotation);
+			transform.rotation = Quaternion.Inverse(transform.rotation);
 		}
 		if (_rangeExplode)
 		{
@@ -84,7 +85,7 @@ public class nonHitBombSystem : MonoBehaviour
 	{
 		// The middle plane is y = 0; multiplying by _upOrDown makes crossing it trigger for bombs
 		// launched from either side.
-		if (_explode || base.transform.position.y * (float)_upOrDown < 0f)
+		if (_explode || transform.position.y * _upOrDown < 0f)
 		{
 			// _state latches at 1 so the explosion runs once even though the condition stays true
 			// every frame.
@@ -97,14 +98,14 @@ public class nonHitBombSystem : MonoBehaviour
 				}
 				// The object lingers 6 s so the blast, sound and light fade can finish before
 				// removal.
-				Object.Destroy(base.gameObject, 6f);
+				Destroy(gameObject, 6f);
 				if (_actSound != null)
 				{
 					_actSound.Play();
 				}
 				if (_meshEx != null)
 				{
-					_meshEx.Explode(base.transform);
+					_meshEx.Explode(transform);
 					_meshRenderer.enabled = false;
 				}
 				StartCoroutine(explosionProcess());
@@ -119,7 +120,7 @@ public class nonHitBombSystem : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		if (!(_myRigid != null))
+		if (_myRigid == null)
 		{
 			return;
 		}
@@ -136,11 +137,11 @@ public class nonHitBombSystem : MonoBehaviour
 				GameObject[] otherPlayers = commonVariables._otherPlayers;
 				foreach (GameObject gameObject in otherPlayers)
 				{
-					if (!(gameObject != null))
+					if (gameObject == null)
 					{
 						continue;
 					}
-					float num2 = Vector3.Distance(base.gameObject.transform.position, gameObject.transform.position);
+					float num2 = Vector3.Distance(transform.position, gameObject.transform.position);
 					if (num > num2)
 					{
 						_target = gameObject;
@@ -150,18 +151,18 @@ public class nonHitBombSystem : MonoBehaviour
 			}
 			if (_target != null)
 			{
-				Vector3 normalized = (_target.gameObject.transform.position - base.gameObject.transform.position).normalized;
+				Vector3 normalized = (_target.transform.position - transform.position).normalized;
 				_myRigid.AddForce(normalized * 70f);
 				// Up is scaled by _upOrDown so the pull always points toward the middle plane.
-				_myRigid.AddForce(Vector3.up * -20f * (float)_upOrDown);
+				_myRigid.AddForce(Vector3.up * -20f * _upOrDown);
 				_myRigid.drag = 0.3f;
-				Debug.DrawRay(base.transform.position, normalized * 600f, Color.red);
+				Debug.DrawRay(transform.position, normalized * 600f, Color.red);
 			}
-			_myRigid.AddForce(Vector3.up * -10f * (float)_upOrDown);
+			_myRigid.AddForce(Vector3.up * -10f * _upOrDown);
 		}
 		else if (_gravityTimer > 1f && _state == 0)
 		{
-			_myRigid.AddForce(Vector3.up * -20f * (float)_upOrDown);
+			_myRigid.AddForce(Vector3.up * -20f * _upOrDown);
 		}
 	}
 
@@ -173,7 +174,7 @@ public class nonHitBombSystem : MonoBehaviour
 		}
 	}
 
-	private global::System.Collections.IEnumerator explosionProcess()
+	private IEnumerator explosionProcess()
 	{
 		if (_mainBomb != null)
 		{
@@ -186,17 +187,17 @@ public class nonHitBombSystem : MonoBehaviour
 		GameObject[] otherPlayers = commonVariables._otherPlayers;
 		for (int i = 0; i < otherPlayers.Length; i++)
 		{
-			if (!(otherPlayers[i] != null) || _ignore == otherPlayers[i])
+			if (otherPlayers[i] == null || _ignore == otherPlayers[i])
 			{
 				continue;
 			}
-			float num = Vector3.Distance(otherPlayers[i].transform.position, base.transform.position);
-			if (!(num <= _radius))
+			float num = Vector3.Distance(otherPlayers[i].transform.position, transform.position);
+			if (num > _radius)
 			{
 				continue;
 			}
 			Rigidbody rigidbody = otherPlayers[i].GetComponent<Rigidbody>();
-			rigidbody.AddExplosionForce(_pow * 4f, base.transform.position, _radius, 0f, ForceMode.Impulse);
+			rigidbody.AddExplosionForce(_pow * 4f, transform.position, _radius, 0f, ForceMode.Impulse);
 			// Falloff is linear: at half the radius num2 is 0.5, so a _pow of 40 deals 20.
 			float num2 = 1f - num / _radius;
 			statusManagement component = otherPlayers[i].GetComponent<statusManagement>();
@@ -236,7 +237,7 @@ public class nonHitBombSystem : MonoBehaviour
 		GameObject[] array = GameObject.FindGameObjectsWithTag("breakable");
 		for (int j = 0; j < array.Length; j++)
 		{
-			float num4 = Vector3.Distance(array[j].transform.position, base.transform.position);
+			float num4 = Vector3.Distance(array[j].transform.position, transform.position);
 			if (num4 <= _radius)
 			{
 				breakableObject component2 = array[j].GetComponent<breakableObject>();
@@ -260,7 +261,7 @@ public class nonHitBombSystem : MonoBehaviour
 		}
 	}
 
-	private global::System.Collections.IEnumerator rangeExp()
+	private IEnumerator rangeExp()
 	{
 		// Proximity detonation is armed only after 10 s.
 		yield return new WaitForSeconds(10f);
@@ -272,9 +273,9 @@ public class nonHitBombSystem : MonoBehaviour
 				if (gameObject != null && _ignore != gameObject)
 				{
 					Vector3 position = gameObject.transform.position;
-					if (Vector3.Distance(position, base.transform.position) <= _radius)
+					if (Vector3.Distance(position, transform.position) <= _radius)
 					{
-						float num = Mathf.Sign(base.transform.position.y);
+						float num = Mathf.Sign(transform.position.y);
 						float num2 = Mathf.Sign(gameObject.transform.position.y);
 						// The sum of signs is ±2 only when bomb and player are strictly on the
 						// same side; a y of exactly zero never counts.
