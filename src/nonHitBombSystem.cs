@@ -133,30 +133,29 @@ public class nonHitBombSystem : MonoBehaviour
 			if (!_lockOnce)
 			{
 				_lockOnce = true;
-				float num = 9999f;
-				GameObject[] otherPlayers = commonVariables._otherPlayers;
-				foreach (GameObject gameObject in otherPlayers)
+				float nearest = 9999f;
+				foreach (GameObject player in commonVariables._otherPlayers)
 				{
-					if (gameObject == null)
+					if (player == null)
 					{
 						continue;
 					}
-					float num2 = Vector3.Distance(transform.position, gameObject.transform.position);
-					if (num > num2)
+					float distance = Vector3.Distance(transform.position, player.transform.position);
+					if (nearest > distance)
 					{
-						_target = gameObject;
-						num = num2;
+						_target = player;
+						nearest = distance;
 					}
 				}
 			}
 			if (_target != null)
 			{
-				Vector3 normalized = (_target.transform.position - transform.position).normalized;
-				_myRigid.AddForce(normalized * 70f);
+				Vector3 direction = (_target.transform.position - transform.position).normalized;
+				_myRigid.AddForce(direction * 70f);
 				// Up is scaled by _upOrDown so the pull always points toward the middle plane.
 				_myRigid.AddForce(Vector3.up * -20f * _upOrDown);
 				_myRigid.drag = 0.3f;
-				Debug.DrawRay(transform.position, normalized * 600f, Color.red);
+				Debug.DrawRay(transform.position, direction * 600f, Color.red);
 			}
 			_myRigid.AddForce(Vector3.up * -10f * _upOrDown);
 		}
@@ -191,42 +190,42 @@ public class nonHitBombSystem : MonoBehaviour
 			{
 				continue;
 			}
-			float num = Vector3.Distance(otherPlayers[i].transform.position, transform.position);
-			if (num > _radius)
+			float distance = Vector3.Distance(otherPlayers[i].transform.position, transform.position);
+			if (distance > _radius)
 			{
 				continue;
 			}
 			Rigidbody rigidbody = otherPlayers[i].GetComponent<Rigidbody>();
 			rigidbody.AddExplosionForce(_pow * 4f, transform.position, _radius, 0f, ForceMode.Impulse);
-			// Falloff is linear: at half the radius num2 is 0.5, so a _pow of 40 deals 20.
-			float num2 = 1f - num / _radius;
-			statusManagement component = otherPlayers[i].GetComponent<statusManagement>();
+			// Falloff is linear: at half the radius the falloff is 0.5, so a _pow of 40 deals 20.
+			float falloff = 1f - distance / _radius;
+			statusManagement status = otherPlayers[i].GetComponent<statusManagement>();
 			if (!_onlyShock)
 			{
-				component.nonHitDam(Mathf.RoundToInt(_pow * num2), _isMine, _owner);
+				status.nonHitDam(Mathf.RoundToInt(_pow * falloff), _isMine, _owner);
 			}
 			else
 			{
-				component.nonHitDam(10, _isMine, _owner);
+				status.nonHitDam(10, _isMine, _owner);
 			}
 			// Error statuses are applied only on the machine that owns the hit player, or offline,
 			// and not while it is in its no-damage window.
-			if ((component._sender._pv.owner == PhotonNetwork.player || PhotonNetwork.offlineMode) && component._noDamageTimer <= 0f)
+			if ((status._sender._pv.owner == PhotonNetwork.player || PhotonNetwork.offlineMode) && status._noDamageTimer <= 0f)
 			{
 				// Duration shrinks with processing speed: speed 150 gives 750 / 150 = 5.
-				float num3 = 750f / component._machineStatus._processingSpeed;
+				float errTime = 750f / status._machineStatus._processingSpeed;
 				// A running error timer is not reset; only one at zero is started.
-				if (_errBst && component._errBstTimer == 0f)
+				if (_errBst && status._errBstTimer == 0f)
 				{
-					component._errBstTimer = num3;
+					status._errBstTimer = errTime;
 				}
-				if (_errDam && component._errDamTimer == 0f)
+				if (_errDam && status._errDamTimer == 0f)
 				{
-					component._errDamTimer = num3;
+					status._errDamTimer = errTime;
 				}
-				if (_errOr && component._errOrTimer == 0f)
+				if (_errOr && status._errOrTimer == 0f)
 				{
-					component._errOrTimer = num3;
+					status._errOrTimer = errTime;
 				}
 			}
 			// One frame per damaged player passes before its spin is damped, letting the impulse
@@ -234,31 +233,27 @@ public class nonHitBombSystem : MonoBehaviour
 			yield return null;
 			rigidbody.angularVelocity *= 0.2f;
 		}
-		GameObject[] array = GameObject.FindGameObjectsWithTag("breakable");
-		for (int j = 0; j < array.Length; j++)
+		GameObject[] breakables = GameObject.FindGameObjectsWithTag("breakable");
+		for (int j = 0; j < breakables.Length; j++)
 		{
-			float num4 = Vector3.Distance(array[j].transform.position, transform.position);
-			if (num4 <= _radius)
+			float distance = Vector3.Distance(breakables[j].transform.position, transform.position);
+			if (distance <= _radius)
 			{
-				breakableObject component2 = array[j].GetComponent<breakableObject>();
-				float num5 = 1f - num4 / _radius;
-				component2._currentHealth -= Mathf.RoundToInt(_pow * num5);
+				breakableObject breakable = breakables[j].GetComponent<breakableObject>();
+				float falloff = 1f - distance / _radius;
+				breakable._currentHealth -= Mathf.RoundToInt(_pow * falloff);
 			}
 		}
 		yield return new WaitForSeconds(0.2f);
 		// The light drops to 2 after 0.2 s, then loses 0.2 every 0.1 s, reaching zero in about one
 		// second.
 		_fireLight.intensity = 2f;
-		while (true)
+		do
 		{
 			yield return new WaitForSeconds(0.1f);
 			_fireLight.intensity -= 0.2f;
-			if (_fireLight.intensity > 0f)
-			{
-				continue;
-			}
-			break;
 		}
+		while (_fireLight.intensity > 0f);
 	}
 
 	private IEnumerator rangeExp()
@@ -267,19 +262,17 @@ public class nonHitBombSystem : MonoBehaviour
 		yield return new WaitForSeconds(10f);
 		while (true)
 		{
-			GameObject[] otherPlayers = commonVariables._otherPlayers;
-			foreach (GameObject gameObject in otherPlayers)
+			foreach (GameObject player in commonVariables._otherPlayers)
 			{
-				if (gameObject != null && _ignore != gameObject)
+				if (player != null && _ignore != player)
 				{
-					Vector3 position = gameObject.transform.position;
-					if (Vector3.Distance(position, transform.position) <= _radius)
+					if (Vector3.Distance(player.transform.position, transform.position) <= _radius)
 					{
-						float num = Mathf.Sign(transform.position.y);
-						float num2 = Mathf.Sign(gameObject.transform.position.y);
+						float bombSide = Mathf.Sign(transform.position.y);
+						float playerSide = Mathf.Sign(player.transform.position.y);
 						// The sum of signs is ±2 only when bomb and player are strictly on the
 						// same side; a y of exactly zero never counts.
-						if (Mathf.Abs(num + num2) >= 2f)
+						if (Mathf.Abs(bombSide + playerSide) >= 2f)
 						{
 							Debug.Log("Range Explode");
 							_explode = true;

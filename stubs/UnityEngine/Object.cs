@@ -77,8 +77,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public GameObject gameObject => this;
-
         public bool activeSelf => _active;
 
         public GameObject(string name)
