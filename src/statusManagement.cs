@@ -1,8 +1,6 @@
 using Rand = UnityEngine.Random;
 using UnityEngine;
 using System.Collections;
-using System;
-using System.Runtime.InteropServices;
 
 public class statusManagement : MonoBehaviour
 {
@@ -443,8 +441,8 @@ public class statusManagement : MonoBehaviour
                         // respawning.
                         if (commonVariables._raceMode == 3 && _isMine == false)
                         {
-                            Destroy(this.gameObject);
-                            this.gameObject.SetActive(false);
+                            Destroy(gameObject);
+                            gameObject.SetActive(false);
                             return;
                         }
 
@@ -869,7 +867,7 @@ public class statusManagement : MonoBehaviour
 
         //  ここでパーツを差し替えればええんちゃうか
         //  HPは逆シフトの時は変わらないで同期取った方がいいかもね
-        float _syncRatio = (float)_machineStatus._currentHealth / (float)_machineStatus._maxHealth;
+        float _syncRatio = (float)_machineStatus._currentHealth / _machineStatus._maxHealth;
         Debug.Log("Ratio: " + _syncRatio);
         //  差し替え
         int _syncHp = _machineStatus._maxHealth;
@@ -975,10 +973,10 @@ public class statusManagement : MonoBehaviour
         _wepR._currentHeat = _wepR._wepFireHeat;
 
         yield return new WaitForSecondsRealtime(1.5f);
-        this._wepL._currentEnergy = 0.0f;
-        this._wepL._currentHeat = _wepL._wepFireHeat;
-        this._wepR._currentEnergy = 0.0f;
-        this._wepR._currentHeat = _wepR._wepFireHeat;
+        _wepL._currentEnergy = 0.0f;
+        _wepL._currentHeat = _wepL._wepFireHeat;
+        _wepR._currentEnergy = 0.0f;
+        _wepR._currentHeat = _wepR._wepFireHeat;
 
         _wepL._requetFire = false;
         _wepR._requetFire = false;
@@ -987,8 +985,8 @@ public class statusManagement : MonoBehaviour
         commonVariables._alwaysRepaintMode = false;
 
         //  強制的なロック解除
-        this._machineStatus._lockBst = false;
-        this._machineStatus._lockLwep = false;
+        _machineStatus._lockBst = false;
+        _machineStatus._lockLwep = false;
         _machineStatus._lockRwep = false;
 
         //  カメラのフラッシュ
@@ -1097,11 +1095,11 @@ public class statusManagement : MonoBehaviour
                             Debug.Log(_machineStatus._absorbEnergy + "_" + pow);
                             if (!ModEngine._runningMod)
                             {
-                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * (float)pow);
+                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * pow);
                             }
                             else
                             {
-                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * ModEngine._hitAbsorptionMultiplier * (float)pow);
+                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * ModEngine._hitAbsorptionMultiplier * pow);
                             }
 
                             if (playerParameter._currentEnergy > _machineStatus._maxEnergy)
@@ -1159,7 +1157,7 @@ public class statusManagement : MonoBehaviour
                         // Damage ratio drives feedback: at 0.3 or more of max health there is
                         // heavy shake, noise and the large sound; from 0.1 up a light shake; below
                         // that only a flash.
-                        float _dr = (float)pow / (float)playerParameter._maxHealth;
+                        float _dr = (float)pow / playerParameter._maxHealth;
                         camFlash._flashSw = true;
 
                         if (_dr >= 0.3f)
@@ -1176,7 +1174,7 @@ public class statusManagement : MonoBehaviour
                             camFlash._shakeMagnitude = 1f;
                         }
 
-                        _prc._damage = (float)pow * 0.5f;
+                        _prc._damage = pow * 0.5f;
 
                         if (_dr >= 0.3f)
                         {
@@ -1218,7 +1216,7 @@ public class statusManagement : MonoBehaviour
                         {
 
                             //  確率で加算できないしここでやると良さげ
-                            _machineStatus._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * (float)pow);
+                            _machineStatus._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * pow);
                             if (_machineStatus._currentEnergy > _machineStatus._maxEnergy)
                             {
                                 _machineStatus._currentEnergy = _machineStatus._maxEnergy;
@@ -1226,7 +1224,7 @@ public class statusManagement : MonoBehaviour
 
                         }
 
-                        if (((float)pow / (float)_machineStatus._maxHealth) >= 0.3f)
+                        if (((float)pow / _machineStatus._maxHealth) >= 0.3f)
                         {
                             _sound._damageLarge.Play();
 
@@ -1353,11 +1351,11 @@ public class statusManagement : MonoBehaviour
                             Debug.Log(_machineStatus._absorbEnergy + "_" + pow);
                             if (!ModEngine._runningMod)
                             {
-                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * (float)pow);
+                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * pow);
                             }
                             else
                             {
-                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * ModEngine._hitAbsorptionMultiplier * (float)pow);
+                                playerParameter._currentEnergy += (_machineStatus._absorbEnergy * ModEngine._hitAbsorptionMultiplier * pow);
                             }
 
                             if (playerParameter._currentEnergy > _machineStatus._maxEnergy)
@@ -1407,7 +1405,7 @@ public class statusManagement : MonoBehaviour
                         vec = Vector3.zero;
 
 
-                        float _dr = (float)pow / (float)playerParameter._maxHealth;
+                        float _dr = (float)pow / playerParameter._maxHealth;
                         camFlash._flashSw = true;
 
                         if (_dr >= 0.3f)
@@ -1424,7 +1422,7 @@ public class statusManagement : MonoBehaviour
                             camFlash._shakeMagnitude = 1f;
                         }
 
-                        _prc._damage = (float)pow * 0.5f;
+                        _prc._damage = pow * 0.5f;
 
                         if (_dr >= 0.3f)
                         {
@@ -1462,7 +1460,7 @@ public class statusManagement : MonoBehaviour
                         {
 
                             //  確率で加算できないしここでやると良さげ
-                            _machineStatus._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * (float)pow);
+                            _machineStatus._currentEnergy += (_machineStatus._absorbEnergy * 0.01f * pow);
                             if (_machineStatus._currentEnergy > _machineStatus._maxEnergy)
                             {
                                 _machineStatus._currentEnergy = _machineStatus._maxEnergy;
@@ -1470,7 +1468,7 @@ public class statusManagement : MonoBehaviour
 
                         }
 
-                        if (((float)pow / (float)_machineStatus._maxHealth) >= 0.3f)
+                        if (((float)pow / _machineStatus._maxHealth) >= 0.3f)
                         {
                             _sound._damageLarge.Play();
 
