@@ -623,15 +623,14 @@ public class statusManagement : MonoBehaviour
             if (col.gameObject.GetComponent<bulletSystem>() != null)
             {
                 //  着弾ログ格納
-                bulletSystem _bltComponent = col.gameObject.GetComponent<bulletSystem>();
-                _blt = _bltComponent;
+                _blt = col.gameObject.GetComponent<bulletSystem>();
 
                 //　擬似カプセル化
-                _bltType = _bltComponent._wepType;
-                _bltOwner = _bltComponent._owner;
-                _bltMine = _bltComponent._myBullet;
-                _bltWeight = _bltComponent._mass;
-                _bltVec = _bltComponent._startVec;
+                _bltType = _blt._wepType;
+                _bltOwner = _blt._owner;
+                _bltMine = _blt._myBullet;
+                _bltWeight = _blt._mass;
+                _bltVec = _blt._startVec;
                 _bltObj = col.gameObject;
 
                 //  着弾時の変化
@@ -679,7 +678,7 @@ public class statusManagement : MonoBehaviour
                 }
                 else
                 {
-                    _bltAtk = _bltComponent._wepPow;
+                    _bltAtk = _blt._wepPow;
                 }
 
                 //  攻撃した側の処理
